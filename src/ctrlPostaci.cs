@@ -35,7 +35,7 @@ public class ctrlPostaci : Photon.PunBehaviour {
     bool przyspieszenie;
     public Text wartoscPrzyspieszenia;
     int predkosc;
-    Button btnPredkosc;
+    public Button btnPredkosc;
 
     public Renderer mat;
     public SpriteRenderer sRenderer;
@@ -63,6 +63,7 @@ public class ctrlPostaci : Photon.PunBehaviour {
                 PlayerPrefs.SetInt("wybranySkin", 0);
                 PlayerPrefs.SetInt("wybraneOczy", 0);
             }
+            predkosc = PlayerPrefs.GetInt("speed");
 
             countArmy = PlayerPrefs.GetInt("totalArmies");
             armyCount.text = countArmy.ToString();
@@ -93,6 +94,9 @@ public class ctrlPostaci : Photon.PunBehaviour {
             else {
                 ctrl.SimpleMove(transform.TransformDirection(moveVector.x, 0, moveVector.y) * (_speedMovement/2));
             }
+            if (!IsInvoking("stworzSluz")) {
+                Invoke("stworzSluz", 1);
+            }
            
         }
         else {
@@ -104,6 +108,10 @@ public class ctrlPostaci : Photon.PunBehaviour {
             nicknameTxt.transform.LookAt(Camera.main.transform);
         }
         
+    }
+
+    void stworzSluz() {
+        PhotonNetwork.Instantiate("sluz", transform.position, Quaternion.identity, 0);
     }
 
     public void dodajZlosc() {

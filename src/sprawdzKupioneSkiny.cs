@@ -27,6 +27,11 @@ public class sprawdzKupioneSkiny : MonoBehaviour {
 						child.GetComponent<Toggle>().interactable = true;
 						hasSkins();
 					}
+				} else if (PlayerPrefs.HasKey("skinNr_" + i)) {
+					if (t.interactable == false) {
+						Destroy(child.GetChild(1).gameObject);
+						child.GetComponent<Toggle>().interactable = true;
+					}
 				}
 				
 			}
