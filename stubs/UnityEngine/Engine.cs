@@ -134,7 +134,7 @@ namespace UnityEngine {
 
 		/// <summary>Empties the scene and every stand-in's state, and opens a PlayerPrefs file.</summary>
 		public static void Reset(string prefsFile) {
-			foreach (var g in objects) g.destroyed = true;
+			foreach (var o in objects.SelectMany(g => g.parts.Append<Object>(g))) o.destroyed = true;
 			objects.Clear(); doomed.Clear(); invokes.Clear(); routines.Clear(); later.Clear(); keys.Clear(); levelToLoad = null;
 			Time.time = 0; quit = false;
 			PlayerPrefs.Open(prefsFile);
