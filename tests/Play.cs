@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Starts the game from the example host on its own PlayerPrefs file; the internet check goes to a closed local port.</summary>
-public abstract class Play {
+public abstract class Play : System.IDisposable {
 	protected readonly string prefs = Path.GetTempFileName();
 	protected readonly StringWriter log = new StringWriter();
 
@@ -19,6 +19,8 @@ public abstract class Play {
 		System.Console.SetOut(log);
 		Host.Start(prefs);
 	}
+
+	public void Dispose() => File.Delete(prefs);
 
 	protected static int FreePort() {
 		var l = new TcpListener(IPAddress.Loopback, 0);
