@@ -90,10 +90,8 @@ namespace UnityEngine {
 			Engine.invokes.Add(new Engine.Timer { owner = this, method = method, due = Time.time + time, rate = repeatRate });
 		public void CancelInvoke(string method) => Engine.invokes.RemoveAll(c => c.owner == this && c.method == method);
 		public bool IsInvoking(string method) => Engine.invokes.Any(c => c.owner == this && c.method == method);
-		public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
-		public Coroutine StartCoroutine(string methodName, object value = null) =>
-			StartCoroutine((IEnumerator)Engine.Call(this, Engine.Method(GetType(), methodName), value == null ? new object[0] : new[] { value }), methodName);
-		Coroutine StartCoroutine(IEnumerator routine, string methodName) {
+		public Coroutine StartCoroutine(string methodName, object value = null) {
+			var routine = (IEnumerator)Engine.Call(this, Engine.Method(GetType(), methodName), value == null ? new object[0] : new[] { value });
 			var c = new Coroutine { owner = this, method = methodName, body = routine };
 			Engine.routines.Add(c);
 			Engine.Advance(c);
@@ -170,8 +168,7 @@ namespace UnityEngine {
 			}
 			foreach (var c in routines.ToList()) {
 				if (c.done || c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) routines.Remove(c);
-				else if (c.frame != frame && (c.body.Current is WaitForSeconds w ? w.until <= Time.time
-					: c.body.Current is WaitUntil u ? u.ready() : !(c.body.Current is Coroutine o) || o.done)) Advance(c);
+				else if (c.frame != frame && (c.body.Current is WaitForSeconds w ? w.until <= Time.time : !(c.body.Current is WaitUntil u) || u.ready())) Advance(c);
 			}
 			foreach (var m in Scripts(true)) Send(m, "LateUpdate");
 			Physics.Triggers();
