@@ -158,8 +158,8 @@ public static class PhotonNetwork {
 	static void Serialize() {
 		if (room == null) return;
 		foreach (var view in Engine.Live<PhotonView>()) {
-			var stream = new PhotonStream(view.isMine, view.isMine ? null : PhotonServer.states.GetValueOrDefault(view.viewID));
 			if (!view.isMine && !PhotonServer.states.ContainsKey(view.viewID)) continue;
+			var stream = new PhotonStream(view.isMine, view.isMine ? null : PhotonServer.states[view.viewID]);
 			foreach (var m in view.gameObject.parts.OfType<UnityEngine.MonoBehaviour>().ToList()) Engine.Send(m, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
 			if (view.isMine && stream.data.Count > 0) PhotonServer.states[view.viewID] = stream.data.ToArray();
 		}

@@ -62,13 +62,13 @@ namespace UnityEngine {
 
 		/// <summary>Sends OnTriggerEnter and OnTriggerExit to both objects when two of them, through a trigger, begin or end overlapping.</summary>
 		internal static void Triggers() {
-			var all = Engine.Live<Collider>();
+			var all = Engine.Live<Collider>().Select(c => (c, min: c.min, max: c.max)).ToList();
 			var now = new Dictionary<(GameObject, GameObject), (Collider, Collider)>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++) {
-					Collider a = all[i], b = all[j];
-					if (a.gameObject != b.gameObject && (a.isTrigger || b.isTrigger) && Enumerable.Range(0, 3).All(k => a.min[k] <= b.max[k] && b.min[k] <= a.max[k]))
-						now.TryAdd((a.gameObject, b.gameObject), (a, b));
+					var (a, b) = (all[i], all[j]);
+					if (a.c.gameObject != b.c.gameObject && (a.c.isTrigger || b.c.isTrigger) && Enumerable.Range(0, 3).All(k => a.min[k] <= b.max[k] && b.min[k] <= a.max[k]))
+						now.TryAdd((a.c.gameObject, b.c.gameObject), (a.c, b.c));
 				}
 			foreach (var pair in now.Where(p => !touching.ContainsKey(p.Key)).ToList()) Tell(pair.Value, "OnTriggerEnter");
 			foreach (var pair in touching.Where(p => !now.ContainsKey(p.Key)).ToList()) Tell(pair.Value, "OnTriggerExit");
