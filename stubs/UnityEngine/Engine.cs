@@ -195,7 +195,7 @@ namespace UnityEngine {
 		public static List<T> Live<T>() where T : Component =>
 			objects.Where(g => g.activeInHierarchy).SelectMany(g => g.parts.OfType<T>()).ToList();
 
-		static IEnumerable<MonoBehaviour> Scripts(bool enabledOnly) => Live<MonoBehaviour>().Where(m => !enabledOnly || m.enabled && !m.destroyed);
+		static IEnumerable<MonoBehaviour> Scripts(bool enabledOnly) => Live<MonoBehaviour>().Where(m => !enabledOnly || m.enabled);
 
 		/// <summary>Sends a callback by name to every script on an active object, as PUN does.</summary>
 		public static void Broadcast(string method, params object[] args) {
