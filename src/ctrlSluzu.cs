@@ -1,8 +1,10 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class ctrlSluzu : Photon.PunBehaviour {
     public Animator anim;
+    List<ctrlPostaci> gracze = new List<ctrlPostaci>();
 	// Use this for initialization
 	void Start () {
         Invoke("zniszcz", 3);
@@ -12,12 +14,21 @@ public class ctrlSluzu : Photon.PunBehaviour {
     void OnTriggerEnter(Collider coll) {
         if (coll.tag == "Player") {
                 coll.GetComponent<ctrlPostaci>().zwolnij = true;
+                gracze.Add(coll.GetComponent<ctrlPostaci>());
         }
     }
 
     void OnTriggerExit(Collider coll) {
         if (coll.tag == "Player") {
             coll.GetComponent<ctrlPostaci>().zwolnij = false;
+            gracze.Remove(coll.GetComponent<ctrlPostaci>());
+        }
+    }
+
+    // Unity sends no OnTriggerExit when the slime goes, so it frees whoever still stands in it.
+    void OnDestroy() {
+        foreach (ctrlPostaci gracz in gracze) {
+            gracz.zwolnij = false;
         }
     }
 

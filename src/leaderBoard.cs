@@ -29,13 +29,13 @@ public class leaderBoard : Photon.PunBehaviour {
     private void otworz() {
         if (otwarty == true) {
             int i = 0;
-            var pomListaFinal = new Dictionary<string, int>();
+            var pomListaFinal = new List<KeyValuePair<string, int>>();
             foreach (Transform child in gracze.transform) {
                 Destroy(child.gameObject);
                 
             }
             foreach (PhotonPlayer player in PhotonNetwork.playerList) {
-                pomListaFinal.Add(player.name, player.GetScore());
+                pomListaFinal.Add(new KeyValuePair<string, int>(player.name, player.GetScore()));
                
             }
 

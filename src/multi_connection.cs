@@ -141,7 +141,7 @@ public class multi_connection : Photon.MonoBehaviour {
 	public virtual void OnJoinedLobby(){
 		Debug.Log (revmob == null);
 		revmob = RevMob.Start (REVMOB_APP_IDS, transform.name);
-		while (rewardedVideo == null) {
+		if (rewardedVideo == null) {
 			rewardedVideo = revmob.CreateRewardedVideo ();
 		}
 	}

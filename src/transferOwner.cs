@@ -119,7 +119,7 @@ public class transferOwner : Photon.MonoBehaviour
     }
     void OnPhotonPlayerConnected(PhotonPlayer newPlayer)
     {
-        if (photonView.owner != null)
+        if (photonView.ownerId == PhotonNetwork.player.ID)
         {
             photonView.RPC("updateInfo", PhotonTargets.Others, collOfPlayer, myPoints, PhotonNetwork.player.ID);
         }

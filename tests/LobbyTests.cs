@@ -105,7 +105,7 @@ public class LobbyTests : Play {
 
 	[Fact]
 	public void RewardedAdAddsArmies() {
-		Do("wait 1", "click Lobby ShowRewardedAd");
+		Do("wait 1.1", "click Lobby ShowRewardedAd");
 		Assert.Contains("TotalArmies: Total armies: 100", Do("wait 1.1"));
 		Assert.True(Find("ClaimReward").activeInHierarchy);
 		Do("click Lobby ShowVideoAd", "wait 1.1");

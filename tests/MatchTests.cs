@@ -86,6 +86,10 @@ public class MatchTests : Play {
 		Do("wait 1");
 		Assert.DoesNotContain(slime, Engine.objects);
 		Assert.Null(Find("sluz"));
+		Do("axis 1 0", "wait 1.02", "axis 0 0", "wait 0.1");
+		Assert.True(me.zwolnij);
+		Do("wait 3");
+		Assert.False(me.zwolnij);
 	}
 
 	[Fact]
@@ -207,9 +211,10 @@ public class MatchTests : Play {
 		Visit(villages[0]);
 		Assert.Equal("bob", PhotonNetwork.player.customProperties["gameOver"]);
 		var alice = PhotonServer.AddPlayer(room, "alice");
-		Do("wait 0.05");
-		Assert.Contains(PhotonServer.sent, s => s.method == "updateInfo" && PhotonTargets.Others.Equals(s.target));
 		villages[1].photonView.TransferOwnership(alice.ID);
+		Do("wait 0.05");
+		Assert.Contains(PhotonServer.sent, s => s.method == "updateInfo" && PhotonTargets.Others.Equals(s.target) && s.view == villages[0].photonView.viewID);
+		Assert.DoesNotContain(PhotonServer.sent, s => s.method == "updateInfo" && s.view == villages[1].photonView.viewID);
 		PhotonServer.RemovePlayer(alice);
 		Do("wait 0.05");
 		Assert.Equal("Neutral", villages[1].myArmyName.text);
@@ -330,6 +335,9 @@ public class MatchTests : Play {
 		PhotonServer.RemovePlayer(players[4]);
 		Do("wait 0.05");
 		Assert.Equal(new[] { "1 p4, 4", "2 p3, 3", "3 p2, 2", "4 p1, 1", "5 bob, 0" }, Rows());
+		PhotonServer.AddPlayer(room, "p1").SetScore(9);
+		Do("wait 0.05");
+		Assert.Equal(new[] { "1 p1, 9", "2 p4, 4", "3 p3, 3", "4 p2, 2", "5 p1, 1" }, Rows());
 		Do("click Leaderboard pokazLubUkryj");
 		Assert.False(Find("Players").activeInHierarchy);
 		Assert.Equal("ukryjLeaderobard", Get<Animator>("Leaderboard").state);

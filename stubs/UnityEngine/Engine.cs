@@ -218,6 +218,7 @@ namespace UnityEngine {
 				foreach (Transform child in g.transform) Kill(child.gameObject);
 				g.transform.SetParent(null);
 				objects.Remove(g);
+				foreach (var m in g.parts.OfType<MonoBehaviour>().Where(m => m.awoken).ToList()) Send(m, "OnDestroy");
 				foreach (var p in g.parts) p.destroyed = true;
 			} else if (o is Component c) {
 				c.gameObject.parts.Remove(c);
