@@ -28,7 +28,6 @@ public class leaderBoard : Photon.PunBehaviour {
 
     private void otworz() {
         if (otwarty == true) {
-            int i = 0;
             var pomListaFinal = new List<KeyValuePair<string, int>>();
             foreach (Transform child in gracze.transform) {
                 Destroy(child.gameObject);
@@ -42,13 +41,12 @@ public class leaderBoard : Photon.PunBehaviour {
             var finalList = pomListaFinal.OrderByDescending(x => x.Value);
 
             for (int y = 0; y < PhotonNetwork.playerList.Length && y < 5; y++) {
-                GameObject leaderboard = (GameObject)Instantiate(Resources.Load("leaderBoard"), Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject leaderboard = (GameObject)Instantiate(Resources.Load("leaderBoard"), Vector3.zero, Quaternion.identity);
                 leaderboard.transform.SetParent(gracze.transform);
                 leaderboard.transform.localScale = Vector3.one;
                 leaderboard.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = (y + 1).ToString();
                 leaderboard.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = finalList.ElementAt(y).Key.ToString() + ", " + finalList.ElementAt(y).Value.ToString();
                
-                i++;
             }
             gracze.SetActive(true);
         }
