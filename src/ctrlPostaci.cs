@@ -196,7 +196,7 @@ public class ctrlPostaci : Photon.PunBehaviour {
 
     public void stworzWybuch() {
         Destroy(joystick);
-        GameObject wybuchInst = PhotonNetwork.Instantiate("efektWybuchu", transform.position, Quaternion.identity, 0);
+        PhotonNetwork.Instantiate("efektWybuchu", transform.position, Quaternion.identity, 0);
         transform.root.GetChild(0).transform.GetComponent<SmoothFollow2>().enabled = false;
         gameObject.SetActive(false);
         PlayerPrefs.SetInt("totalArmies", 0);
@@ -208,7 +208,7 @@ public class ctrlPostaci : Photon.PunBehaviour {
         watchAd.SetActive(true);
         yield return new WaitUntil(() => watchAd.activeInHierarchy == false);
         Destroy(joystick);
-        GameObject wybuchInst = PhotonNetwork.Instantiate("efektWybuchu", transform.position, Quaternion.identity, 0);
+        PhotonNetwork.Instantiate("efektWybuchu", transform.position, Quaternion.identity, 0);
         transform.root.GetChild(0).transform.GetComponent<SmoothFollow2>().enabled = false;
         gameObject.SetActive(false);
         Invoke("rozlacz", 3f);
@@ -246,7 +246,7 @@ public class ctrlPostaci : Photon.PunBehaviour {
 
     IEnumerator idzDoGracza() {
         while (Vector3.Distance(transform.position, idzDoTegoGracza.position) > 1f) {
-            idzDoTegoGracza.transform.position = Vector3.MoveTowards(idzDoTegoGracza.position, transform.position, 8.1f * Time.deltaTime); ;
+            idzDoTegoGracza.transform.position = Vector3.MoveTowards(idzDoTegoGracza.position, transform.position, 8.1f * Time.deltaTime);
             yield return null;
         }
         Destroy(idzDoTegoGracza.gameObject);
