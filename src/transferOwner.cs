@@ -13,7 +13,7 @@ public class transferOwner : Photon.MonoBehaviour
     public TextMesh myPointsTxt;
     public TextMesh myArmyName;
     [HideInInspector]public bool pointsRunning;
-    private int collOfPlayer;
+    private int skinOfPlayer;
     public Sprite[] myTex;
     // Use this for initialization
     void Start ()
@@ -25,7 +25,7 @@ public class transferOwner : Photon.MonoBehaviour
         if (coll.tag == "Player" && coll.transform.GetComponent<PhotonView>().isMine)
         {
             ctrlPostaci player = coll.GetComponent<ctrlPostaci>();
-            collOfPlayer = PlayerPrefs.GetInt("wybranySkin");
+            skinOfPlayer = PlayerPrefs.GetInt("wybranySkin");
             if (photonView.ownerId == PhotonNetwork.player.ID)
             {
                 player.countArmy += myPoints;
@@ -83,10 +83,10 @@ public class transferOwner : Photon.MonoBehaviour
         }
     }
     [PunRPC]
-    void updateInfo(object col, object points, object ownerID)
+    void updateInfo(object skin, object points, object ownerID)
     {
         myActualPoints = (int)points;
-        int skinIndex = (int)col;
+        int skinIndex = (int)skin;
         if (skinIndex >= 0 && skinIndex < myTex.Length)
         {
             sR.sprite = myTex[skinIndex];
@@ -121,7 +121,7 @@ public class transferOwner : Photon.MonoBehaviour
     {
         if (photonView.ownerId == PhotonNetwork.player.ID)
         {
-            photonView.RPC("updateInfo", PhotonTargets.Others, collOfPlayer, myPoints, PhotonNetwork.player.ID);
+            photonView.RPC("updateInfo", PhotonTargets.Others, skinOfPlayer, myPoints, PhotonNetwork.player.ID);
         }
     }
     public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
